@@ -1,0 +1,10 @@
+namespace Guerra2D
+{
+    public enum GamePhase
+    {
+        FriendlyDeployment,
+        EnemyDeployment,
+        Battle,
+        Victory
+    }
+}

@@ -1,0 +1,8 @@
+namespace Guerra2D
+{
+    public enum Team
+    {
+        Friendly,
+        Enemy
+    }
+}

@@ -1,0 +1,13 @@
+namespace Guerra2D
+{
+    public enum UnitSize
+    {
+        Section,
+        Platoon,
+        Company,
+        BattalionGroup,
+        Regiment,
+        Brigade,
+        Division
+    }
+}
