@@ -3,19 +3,6 @@ using UnityEngine;
 
 namespace Guerra2D
 {
-    // Classificação hierárquica das unidades militares.
-    // Esta escala é independente do tipo da unidade (infantaria, blindados, artilharia, etc.).
-    public enum UnitSize
-    {
-        Section,
-        Platoon,
-        Company,
-        BattalionGroup,
-        Regiment,
-        Brigade,
-        Division
-    }
-
     public sealed class MilitaryWarGame : MonoBehaviour
     {
         private const int DefaultColumns = 40;
