@@ -83,7 +83,7 @@ namespace UnityPlayer
             StringBuilder frame = new StringBuilder();
             foreach (GUIFrame.Drawn item in GUIFrame.Items)
             {
-                if (!string.IsNullOrEmpty(item.Text)) frame.AppendLine(CellOf(item.Rect) + item.Text.Replace('\n', ' '));
+                if (!string.IsNullOrEmpty(item.Text)) frame.Append(CellOf(item.Rect) + item.Text.Replace('\n', ' ') + "\n");
             }
             return frame.ToString().TrimEnd();
         }
