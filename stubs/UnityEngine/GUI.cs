@@ -105,7 +105,7 @@ namespace UnityEngine
     public sealed class GUIContent
     {
         public static GUIContent none { get; } = new GUIContent();
-        public string text { get; set; } = "";
+        public string text { get; } = "";
     }
 
     public sealed class Event
