@@ -100,6 +100,10 @@ namespace Guerra2D.Tests
             frame = Run("cell 0 0", "click X  Brigada", "click APLICAR ATRIBUTOS");
             Assert.Contains("(0,0) X", Lines(frame));
             Assert.Contains("Infantaria: atributos atualizados e tamanho desta unidade definido como Brigada.", frame);
+
+            frame = Run("click Concluir colocação azul", "click PEÇAS", "type PV: 3", "click APLICAR ATRIBUTOS");
+            Assert.Contains("PV 3  MOV 4  ALC 2  DANO 6  MUN 5", frame);
+            Assert.Contains("(0,0) 15PV | 5M", frame);
         }
 
         [Fact]

@@ -316,6 +316,15 @@ namespace Guerra2D
             newDamage = Mathf.Clamp(newDamage, 0, 999);
             newAmmunition = Mathf.Clamp(newAmmunition, 0, 999);
 
+            // As unidades já colocadas pelo outro jogador mantêm o tipo com que foram colocadas.
+            if (units.Exists(unit => unit.Team != activeTeam && unit.Definition == selectedDefinition))
+            {
+                UnitDefinition shared = selectedDefinition;
+                selectedDefinition = new UnitDefinition(shared.Id, shared.Name, shared.Abbreviation, shared.Description, shared.MaxHealth, shared.Movement, shared.Range, shared.Damage, shared.MaxAmmunition);
+                definitions[definitions.IndexOf(shared)] = selectedDefinition;
+                foreach (BattleUnit unit in units) if (unit.Team == activeTeam && unit.Definition == shared) unit.Definition = selectedDefinition;
+            }
+
             selectedDefinition.MaxHealth = newMaxHealth;
             selectedDefinition.Movement = newMovement;
             selectedDefinition.Range = newRange;
@@ -328,7 +337,7 @@ namespace Guerra2D
                 selectedUnit.Size = selectedSize;
             }
 
-            // Aplica-se a todas as unidades já colocadas do mesmo tipo e define-se a nova vida máxima.
+            // Aplica-se a todas as unidades deste jogador já colocadas do mesmo tipo e define-se a nova vida máxima.
             foreach (BattleUnit unit in units)
             {
                 if (unit.Definition == selectedDefinition)
