@@ -317,13 +317,9 @@ namespace Guerra2D
             newAmmunition = Mathf.Clamp(newAmmunition, 0, 999);
 
             // As unidades já colocadas pelo outro jogador mantêm o tipo com que foram colocadas.
-            if (units.Exists(unit => unit.Team != activeTeam && unit.Definition == selectedDefinition))
-            {
-                UnitDefinition shared = selectedDefinition;
-                selectedDefinition = new UnitDefinition(shared.Id, shared.Name, shared.Abbreviation, shared.Description, shared.MaxHealth, shared.Movement, shared.Range, shared.Damage, shared.MaxAmmunition);
-                definitions[definitions.IndexOf(shared)] = selectedDefinition;
-                foreach (BattleUnit unit in units) if (unit.Team == activeTeam && unit.Definition == shared) unit.Definition = selectedDefinition;
-            }
+            UnitDefinition placedDefinition = new UnitDefinition(selectedDefinition.Id, selectedDefinition.Name, selectedDefinition.Abbreviation, selectedDefinition.Description,
+                selectedDefinition.MaxHealth, selectedDefinition.Movement, selectedDefinition.Range, selectedDefinition.Damage, selectedDefinition.MaxAmmunition);
+            foreach (BattleUnit unit in units) if (unit.Team != activeTeam && unit.Definition == selectedDefinition) unit.Definition = placedDefinition;
 
             selectedDefinition.MaxHealth = newMaxHealth;
             selectedDefinition.Movement = newMovement;
