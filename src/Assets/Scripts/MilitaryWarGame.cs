@@ -26,7 +26,6 @@ namespace Guerra2D
         private BattleUnit selectedUnit;
         private int nextUnitId = 1;
         private int turnNumber = 1;
-        private Vector2 paletteScroll;
         private Vector2 piecesMenuScroll;
         private bool piecesMenuOpen;
         private bool battlefieldSizeMenuOpen;
@@ -430,7 +429,7 @@ namespace Guerra2D
             LoadDefinitionEditor(selectedDefinition);
             selectedUnit = null;
             ammunitionTransferMode = false;
-            paletteScroll = Vector2.zero;
+            piecesMenuScroll = Vector2.zero;
             status = "Campo alterado para " + columns + " × " + rows + ". " +
                      "A zona de colocação tem " + GetDeploymentDepth() + " colunas em cada extremidade.";
         }
